@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace SiegeSong
+{
+    /// <summary>
+    /// Marks an item template that can be equipped.
+    /// </summary>
+    public class Equipable : MonoBehaviour
+    {
+    }
+}
