@@ -25,6 +25,8 @@ namespace SiegeSong {
         public void SetDateTime(int minute, int hour, int day, int year)
         {
             EnviroSky.instance.SetTime(year, day, hour, minute, 0);
+            Day = day;
+            Year = year;
         }
 
         public void HourlyUpdate()
@@ -40,8 +42,8 @@ namespace SiegeSong {
         public void DailyUpdate()
         {
             Day = EnviroSky.instance.GameTime.Days;
-            // WeekDay cycles from 0 up to daysInWeek and then back to 0.
-            if (WeekDay < daysInWeek) {
+            // WeekDay cycles from 0 up to daysInWeek - 1 and then back to 0.
+            if (WeekDay < daysInWeek - 1) {
                 WeekDay++;
             }
             else {

@@ -24,8 +24,7 @@ namespace SiegeSong
         public string ActiveSaveFileLocation;
 
         /// <summary>
-        /// Spawn pose for a new game; only the position is applied in RunNewGameSetup, the rotation
-        /// fields are not read anywhere in this class.
+        /// Spawn pose for a new game, applied in RunNewGameSetup.
         /// </summary>
         float StartingPositionX = 106.97924f;
         float StartingPositionY = 60.59519f;
@@ -139,16 +138,16 @@ namespace SiegeSong
             DateTime Time = DateTime.Now;
             // Hours up to 12 are printed as is (13:05 never reaches this branch), later hours have
             // 12 subtracted, e.g. 15:07 becomes "03:07PM"; 12:xx takes the first branch and reads
-            // "AM".
+            // "PM".
             ActiveSaveFileMeta.LastPlayedOn = string.Format("{0} {1}/{2}/{3}",
-            (Time.Hour <= 12 ? Time.Hour.ToString("D2") + ":" + Time.Minute.ToString("D2") + (Time.Hour > 12 ? "PM" : "AM") : (Time.Hour - (Time.Hour == 12 ? 0 : 12)).ToString("D2") + ":" + Time.Minute.ToString("D2") + (Time.Hour > 12 ? "PM" : "AM")),
+            (Time.Hour <= 12 ? Time.Hour.ToString("D2") + ":" + Time.Minute.ToString("D2") + (Time.Hour >= 12 ? "PM" : "AM") : (Time.Hour - (Time.Hour == 12 ? 0 : 12)).ToString("D2") + ":" + Time.Minute.ToString("D2") + (Time.Hour > 12 ? "PM" : "AM")),
             Time.Day.ToString("D2"),
             Time.Month.ToString("D2"),
             Time.Year);
 
             // Same 12-hour layout as LastPlayedOn, but the day is not zero-padded.
             ActiveSaveFileMeta.InGameDate = string.Format("{0} {1}/{2}/{3}",
-            (this.RuntimeManager.Calendar.Hour <= 12 ? this.RuntimeManager.Calendar.Hour.ToString("D2") + ":" + this.RuntimeManager.Calendar.Minute.ToString("D2") + (this.RuntimeManager.Calendar.Hour > 12 ? "PM" : "AM") : (this.RuntimeManager.Calendar.Hour - (this.RuntimeManager.Calendar.Hour == 12 ? 0 : 12)).ToString("D2") + ":" + this.RuntimeManager.Calendar.Minute.ToString("D2") + (this.RuntimeManager.Calendar.Hour > 12 ? "PM" : "AM")),
+            (this.RuntimeManager.Calendar.Hour <= 12 ? this.RuntimeManager.Calendar.Hour.ToString("D2") + ":" + this.RuntimeManager.Calendar.Minute.ToString("D2") + (this.RuntimeManager.Calendar.Hour >= 12 ? "PM" : "AM") : (this.RuntimeManager.Calendar.Hour - (this.RuntimeManager.Calendar.Hour == 12 ? 0 : 12)).ToString("D2") + ":" + this.RuntimeManager.Calendar.Minute.ToString("D2") + (this.RuntimeManager.Calendar.Hour > 12 ? "PM" : "AM")),
             this.RuntimeManager.Calendar.Day,
             this.RuntimeManager.Calendar.Month.ToString("D2"),
             this.RuntimeManager.Calendar.Year);
@@ -253,12 +252,15 @@ namespace SiegeSong
 
             StatisticsManager StatsManager = NewPlayerActorObject.GetComponent<StatisticsManager>();
             StatsManager.Stats = new Statistics();
+            StatsManager.Stats.SpeciesKey = defaultPlayerSpeciesKey;
+            StatsManager.Stats.IsPlayer = true;
             for (int i = 0; i < NewPlayerActorObject.transform.childCount; i++) {
                 Transform child = NewPlayerActorObject.transform.GetChild(i);
                 if (child.gameObject.name == InstanceManager.PlayerAgentKey) {
                     child.gameObject.active = true;
                     PlayerTracker.transform.parent = NewPlayerActorObject.transform;
                     NewPlayerActorObject.transform.position = new Vector3(StartingPositionX, StartingPositionY, StartingPositionZ);
+                    NewPlayerActorObject.transform.eulerAngles = new Vector3(StartingRotationX, StartingRotationY, StartingRotationZ);
                 }
             }
 

@@ -44,6 +44,9 @@ namespace SiegeSong
 
         void Update()
         {
+            if (!this.InteractInputNewState) {
+                interacting = false;
+            }
             GameObject CameraObject = CameraManager.ActiveCamera;
             RaycastHit hit;
             if (Physics.Raycast(CameraObject.transform.position, CameraObject.transform.forward, out hit)) {
@@ -78,7 +81,7 @@ namespace SiegeSong
                             TightSelectorText.color = defaultColor;
                         }
                         // Activation fires once per press: interacting stays true while the input
-                        // is held and resets only when it is released over a target.
+                        // is held and resets when it is released, wherever the player looks.
                         if (this.InteractInputNewState) {
                             if (!interacting) {
                                 interacting = true;
