@@ -14,12 +14,14 @@ namespace SiegeSong
 
         void Update()
         {
-            Stats.LocationX = transform.position.x;
-            Stats.LocationY = transform.position.y;
-            Stats.LocationZ = transform.position.z;
-            Stats.RotationX = transform.eulerAngles.x;
-            Stats.RotationY = transform.eulerAngles.y;
-            Stats.RotationZ = transform.eulerAngles.z;
+            Vector3 position = transform.position;
+            Vector3 rotation = transform.eulerAngles;
+            Stats.LocationX = position.x;
+            Stats.LocationY = position.y;
+            Stats.LocationZ = position.z;
+            Stats.RotationX = rotation.x;
+            Stats.RotationY = rotation.y;
+            Stats.RotationZ = rotation.z;
             Stats.InventoryItemIDs = new List<int>(Inventory.ItemIDs);
             Stats.InventoryItemQuantities = new List<int>(Inventory.ItemQuantities);
             Stats.ActiveInventoryItemIDs = new List<int>(Inventory.ApparrelManager.CurrentlyActiveIDs);

@@ -207,9 +207,10 @@ namespace UnityEngine
 
         public Vector3 eulerAngles {
             get {
-                N.Vector3 right = N.Vector3.Transform(N.Vector3.UnitX, rotation);
-                N.Vector3 up = N.Vector3.Transform(N.Vector3.UnitY, rotation);
-                N.Vector3 ahead = N.Vector3.Transform(N.Vector3.UnitZ, rotation);
+                N.Quaternion worldRotation = rotation;
+                N.Vector3 right = N.Vector3.Transform(N.Vector3.UnitX, worldRotation);
+                N.Vector3 up = N.Vector3.Transform(N.Vector3.UnitY, worldRotation);
+                N.Vector3 ahead = N.Vector3.Transform(N.Vector3.UnitZ, worldRotation);
                 return new Vector3(Degrees(Math.Asin(Math.Max(-1, Math.Min(1, -ahead.Y)))), Degrees(Math.Atan2(ahead.X, ahead.Z)), Degrees(Math.Atan2(right.Y, up.Y)));
             }
             set => SetWorld(position.n, N.Quaternion.CreateFromYawPitchRoll(value.y * (float)Math.PI / 180, value.x * (float)Math.PI / 180, value.z * (float)Math.PI / 180));
