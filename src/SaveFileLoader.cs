@@ -101,11 +101,10 @@ namespace SiegeSong
             // same actor in both.
             for (int i = 0; i < InstanceManager.ActorInstances.Count; i++) {
                 GameObject ActorInstance = InstanceManager.ActorInstances[i];
-                // Only the player's statistics are collected, so the saved Actors list holds at
-                // most one entry and other actors are not written.
+                // Every actor's statistics are saved; the metadata is taken from the player's.
+                StatisticsManager StatManager = ActorInstance.GetComponent<StatisticsManager>();
+                ActorStats.Add(StatManager.Stats);
                 if (InstanceManager.ActorInstanceIDs[i] == InstanceManager.CurrentPlayerActorInstanceID) {
-                    StatisticsManager StatManager = ActorInstance.GetComponent<StatisticsManager>();
-                    ActorStats.Add(StatManager.Stats);
                     PlayerName = StatManager.Stats.FirstName + " " + StatManager.Stats.LastName;
                     ActiveSaveFileMeta.PlayerFullName = PlayerName;
                     ActiveSaveFileMeta.PlayerLevel = StatManager.Stats.Level;
@@ -328,10 +327,14 @@ namespace SiegeSong
             Texture2D renderedTexture = new Texture2D(Screen.width, Screen.height);
             // Pixels are read only after the frame ends so the render above has finished.
             yield return waitForEndOfFrame;
+            RenderTexture.active = renderTexture;
             renderedTexture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
+            RenderTexture.active = null;
             // The camera's previous target is restored so normal rendering resumes.
             camera.targetTexture = oldTargetTexture;
             byte[] byte_Array = renderedTexture.EncodeToPNG();
+            Destroy(renderTexture);
+            Destroy(renderedTexture);
             this.RuntimeManager.PlayerActorInstance.GetComponentInChildren<HUDManager>().UIWrapper.active = true;
             File.WriteAllBytes(Application.persistentDataPath.Replace("/", "\\") + "\\" + DirectoryName + "\\_Temp.png", byte_Array);
         }

@@ -62,10 +62,15 @@ namespace UnityEngine
             return value;
         }
 
-        /// <summary>The object and what is under it leave the scene at the end of the frame.</summary>
+        /// <summary>
+        /// A game object and what is under it leave the scene at the end of the frame; a texture
+        /// holds nothing to free.
+        /// </summary>
         public static void Destroy(Object obj)
         {
-            Engine.destroyed.Add((GameObject)obj);
+            if (obj is GameObject gameObject) {
+                Engine.destroyed.Add(gameObject);
+            }
         }
 
         public static T FindObjectOfType<T>() => GameObject.Active<T>().FirstOrDefault();
@@ -366,12 +371,14 @@ namespace UnityEngine
         public void Render() { }
     }
 
-    public class RenderTexture
+    public class RenderTexture : Object
     {
+        public static RenderTexture active;
+
         public RenderTexture(int width, int height, int depth) { }
     }
 
-    public class Texture2D
+    public class Texture2D : Object
     {
         int width, height;
 

@@ -69,6 +69,7 @@ namespace SiegeSong.Tests
         public void LoadingRestoresASavedGame()
         {
             Scene.Loader.RunNewGameSetup();
+            Scene.Instances.InstantiateActor(new Statistics { FirstName = "Ada", LastName = "Vell", SpeciesKey = "_Human", LocationX = 4 });
             Scene.Look(0, 0);
             Scene.Use();
             Scene.Runtime.PlayerActorInstance.transform.position = new Vector3(100, 60, 290);
@@ -80,11 +81,13 @@ namespace SiegeSong.Tests
 
             Scene.Load(path);
             Scene.Wait(1);
-            GameObject player = Scene.Instances.ActorInstances.Single();
+            GameObject player = Scene.Instances.ActorInstances[0];
             InventoryManager inventory = player.GetComponent<StatisticsManager>().Inventory;
-            Assert.Equal(1, Scene.Instances.ActorInstanceContainer.transform.childCount);
+            Assert.Equal(new[] { " ", "Ada Vell" }, Scene.Instances.ActorInstances.Select(actor => actor.name));
+            Assert.Equal(2, Scene.Instances.ActorInstanceContainer.transform.childCount);
+            Near(4, 0, 0, Scene.Instances.ActorInstances[1].transform.position);
             Assert.Same(player, Scene.Runtime.PlayerActorInstance);
-            Assert.Equal(Scene.Instances.ActorInstanceIDs.Single(), Scene.Instances.CurrentPlayerActorInstanceID);
+            Assert.Equal(Scene.Instances.ActorInstanceIDs[0], Scene.Instances.CurrentPlayerActorInstanceID);
             Assert.Same(player.transform, Scene.Loader.PlayerTracker.transform.parent);
             Assert.Same(inventory, Scene.Selector.Inventory);
             Near(100, 60, 290, player.transform.position);
