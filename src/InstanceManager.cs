@@ -74,9 +74,9 @@ namespace SiegeSong
             }
             InstantiatedObject.transform.eulerAngles = new Vector3(worldObject.RotationX, worldObject.RotationY, worldObject.RotationZ);
             InstantiatedObject.transform.position = new Vector3(worldObject.PositionX, worldObject.PositionY, worldObject.PositionZ);
-            InstantiatedObject.gameObject.name = (string.IsNullOrEmpty(worldObject.FriendlyName) ? key : worldObject.FriendlyName) + "_" + InstanceID;
+            InstantiatedObject.name = (string.IsNullOrEmpty(worldObject.FriendlyName) ? key : worldObject.FriendlyName) + "_" + InstanceID;
             InstantiatedObject.transform.parent = WorldObjectInstanceContainer.transform;
-            InstantiatedObject.gameObject.active = true;
+            InstantiatedObject.active = true;
             InstantiatedObject.GetComponentInChildren<Selectable>().InstanceID = InstanceID;
             if (!string.IsNullOrEmpty(worldObject.StationKey)) {
                 InstantiatedObject.GetComponentInChildren<Selectable>().StationKey = worldObject.StationKey;
@@ -149,7 +149,7 @@ namespace SiegeSong
 
             // The saved ActorInstanceID is replaced by a new one from the running counter.
             StatsManager.Stats.ActorInstanceID = this.GenerateActorInstanceID();
-            newSpecies.gameObject.name = StatsManager.Stats.FirstName + " " + StatsManager.Stats.LastName;
+            newSpecies.name = StatsManager.Stats.FirstName + " " + StatsManager.Stats.LastName;
             ActorInstances.Add(newSpecies);
             ActorInstanceIDs.Add(StatsManager.Stats.ActorInstanceID);
 

@@ -285,14 +285,14 @@ namespace SiegeSong
             StatsManager.Inventory.ApparrelManager.UpdateApparrel();
 
             StatsManager.Stats.ActorInstanceID = this.InstanceManager.GenerateActorInstanceID();
-            NewPlayerActorObject.gameObject.name = StatsManager.Stats.FirstName + " " + StatsManager.Stats.LastName;
+            NewPlayerActorObject.name = StatsManager.Stats.FirstName + " " + StatsManager.Stats.LastName;
             InstanceManager.ActorInstances.Add(NewPlayerActorObject);
             InstanceManager.ActorInstanceIDs.Add(StatsManager.Stats.ActorInstanceID);
 
             InstanceManager.CurrentPlayerActorInstanceID = StatsManager.Stats.ActorInstanceID;
             RuntimeManager.PlayerActorInstance = NewPlayerActorObject;
             NewPlayerActorObject.transform.parent = InstanceManager.ActorInstanceContainer.transform;
-            NewPlayerActorObject.gameObject.active = true;
+            NewPlayerActorObject.active = true;
             RuntimeManager.PopulateReferences();
             RuntimeManager.Calendar.SetDateTime(StartingMinute, StartingHour, StartingDay, StartingYear);
         }

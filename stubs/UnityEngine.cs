@@ -82,7 +82,6 @@ namespace UnityEngine
         internal List<Component> components = new List<Component>();
         public Transform transform;
         public bool active = true;
-        public GameObject gameObject => this;
 
         public GameObject(string name = "GameObject")
         {
