@@ -118,7 +118,7 @@ namespace SiegeSong
             if (stats.IsPlayer) {
                 for (int i = 0; i < newSpecies.transform.childCount; i++) {
                     Debug.Log(newSpecies.transform.GetChild(i).name);
-                    if (newSpecies.transform.GetChild(i).name == "PlayerAgent") {
+                    if (newSpecies.transform.GetChild(i).name == PlayerAgentKey) {
                         newSpecies.transform.GetChild(i).gameObject.active = true;
                     }
                 }
