@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace SiegeSong
 {
     /// <summary>
-    /// The world state written to a ".ssng" file: the player's statistics, the world objects and
+    /// The world state written to a ".ssng" file: every actor's statistics, the world objects and
     /// the in-game date.
     /// </summary>
     [Serializable]
